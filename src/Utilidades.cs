@@ -28,6 +28,7 @@ namespace Util
     public static class Utilidades
     {
         private static string separador = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+        public static string UrlIndicadores = "https://api.boostr.cl/economy/indicators.json";
 
         public static Byte[] GetBytesDesdeString(String str)
         {
@@ -270,7 +271,7 @@ namespace Util
 
                 while (parser.Read())
                 {
-                    if (blnFirst) { for (int intCounter = 1; intCounter <= parser.LargestColumnCount; intCounter++) tblData.Columns.Add(parser.GetColumnName(intCounter)); blnFirst = false; }
+                    if (blnFirst) { for (int intCounter = 0; intCounter < parser.LargestColumnCount; intCounter++) tblData.Columns.Add(parser.GetColumnName(intCounter)); blnFirst = false; }
                     var dr = tblData.NewRow();
                     foreach (DataColumn column in tblData.Columns)
                     {
@@ -748,7 +749,6 @@ namespace Util
                     barcode.Format = BarcodeFormat.CODE_128;
                     break;
             }
-            barcode.Format = BarcodeFormat.CODE_128;
             barcode.Options.Width = ancho;
             barcode.Options.Height = alto;
             barcode.Options.PureBarcode = true;
@@ -764,7 +764,7 @@ namespace Util
             {
                 try
                 {
-                    string url = "https://api.boostr.cl/economy/indicators.json";
+                    string url = UrlIndicadores;
                     HttpResponseMessage response = await client.GetAsync(url);
                     response.EnsureSuccessStatusCode();
                     string responseBody = await response.Content.ReadAsStringAsync();
@@ -788,7 +788,7 @@ namespace Util
             {
                 try
                 {
-                    string url = "https://api.boostr.cl/economy/indicators.json";
+                    string url = UrlIndicadores;
                     HttpResponseMessage response = await client.GetAsync(url);
                     response.EnsureSuccessStatusCode();
                     string responseBody = await response.Content.ReadAsStringAsync();
