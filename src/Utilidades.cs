@@ -292,10 +292,10 @@ namespace Util
 
             DataTable table = new DataTable();
 
-            foreach (HtmlNode header in headers)
+            foreach (HtmlNode header in headers ?? Enumerable.Empty<HtmlNode>())
                 table.Columns.Add(header.InnerText); // create columns from th
 
-            foreach (HtmlNode row in doc.DocumentNode.SelectNodes("//tr[td]"))
+            foreach (HtmlNode row in doc.DocumentNode.SelectNodes("//tr[td]") ?? Enumerable.Empty<HtmlNode>())
             {
                 table.Rows.Add(row.SelectNodes("td").Select(td => td.InnerText).ToArray());
             }
@@ -308,7 +308,7 @@ namespace Util
             if (e.Control && e.KeyCode == Keys.V)
             {
                 string EntradaCompletaClipboard = Clipboard.GetText();
-                string[] Rows = EntradaCompletaClipboard.Split('\n');
+                string[] Rows = EntradaCompletaClipboard.Replace("\r\n", "\n").Split('\n');
                 int linea = dgv.CurrentCell.RowIndex;
                 int celda = 0;
                 Boolean primera = true;
@@ -621,6 +621,7 @@ namespace Util
             decimal promedio = 0;
             decimal menorAmayor = 0;
             bool cont = true;
+            int cantidad = 0;
             var resultado = new List<decimal>();
             HashSet<DataGridViewColumn> columnasProcesadas = new HashSet<DataGridViewColumn>();
 
@@ -643,6 +644,7 @@ namespace Util
                 if (decimal.TryParse(celda.Value.ToString(), out decimal valor))
                 {
                     total += valor;
+                    cantidad++;
                     if (cont == true)
                     {
                         menorAmayor = valor;
@@ -659,10 +661,10 @@ namespace Util
                 }
             }
 
-            if(celdas.Count > 0)
+            if(cantidad > 0)
             {
                 total = Decimal.Round(total, redondeo);
-                promedio = Decimal.Round(total / celdas.Count, redondeo);                
+                promedio = Decimal.Round(total / cantidad, redondeo);                
                 menorAmayor = Decimal.Round(Math.Abs(menorAmayor), redondeo);
             }
 
@@ -686,6 +688,7 @@ namespace Util
             DataGridViewRow row = new DataGridViewRow();
             for (int i = 0; i < origen.Rows.Count; i++)
             {
+                if (origen.Rows[i].IsNewRow) continue;
                 row = (DataGridViewRow)destino.Rows[i].Clone();
                 int counter = 0;
                 foreach (DataGridViewCell cell in origen.Rows[i].Cells)
@@ -719,7 +722,7 @@ namespace Util
         {
             foreach (DataGridViewRow dr in data.Rows)
             {
-                if (!Boolean.Parse(dr.Cells[nombreColumnaVigente].Value.ToString()))
+                if (dr.Cells[nombreColumnaVigente].Value != null && !Boolean.Parse(dr.Cells[nombreColumnaVigente].Value.ToString()))
                     dr.DefaultCellStyle.BackColor = color;
             }
         }
@@ -963,11 +966,8 @@ namespace Util
         public static int getAnioIso8601(DateTime time)
         {
             var day = CultureInfo.InvariantCulture.Calendar.GetDayOfWeek(time);
-            // Le suma 3 días a la Fecha
-            if (day >= DayOfWeek.Monday && day <= DayOfWeek.Wednesday)
-            {
-                time = time.AddDays(3);
-            }
+            // Lleva la Fecha al jueves de su semana, que decide el año
+            time = time.AddDays(3 - ((int)day + 6) % 7);
             return time.Year;
         }
 

@@ -113,6 +113,9 @@ namespace Util.Tests
                 "<table><tr><th>Código</th><th>Nombre</th></tr><tr><td>1</td><td>Uno</td></tr><tr><td>2</td><td>Dos</td></tr></table>");
             Assert.Equal(new[] { "Código", "Nombre" }, tabla.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(new object[] { "2", "Dos" }, tabla.Rows[1].ItemArray);
+
+            Assert.Empty(Utilidades.ImportarTablaHTMLaDataTable("<table><tr><th>Código</th></tr></table>").Rows);
+            Assert.Empty(Utilidades.ImportarTablaHTMLaDataTable("<p>Sin tabla</p>").Columns);
         }
 
         [Fact]
@@ -124,7 +127,7 @@ namespace Util.Tests
                 formulario.Controls.Add(dgv);
                 formulario.Show();
                 dgv.CurrentCell = dgv[0, 0];
-                Clipboard.SetText("1\t2\t3\n4\t5\n");
+                Clipboard.SetText("1\t2\t3\r\n4\t5\r\n");
 
                 Utilidades.ImportarPegando(dgv, new KeyEventArgs(Keys.Control | Keys.C));
                 Assert.Equal(1, dgv.RowCount);
@@ -184,8 +187,10 @@ namespace Util.Tests
             dgv.Rows.Add("10");
             dgv.Rows.Add("5");
             dgv.Rows.Add("7");
+            dgv.Rows.Add("");
             dgv[0, 0].Selected = true;
             dgv[0, 1].Selected = true;
+            dgv[0, 3].Selected = true;
             Assert.Equal(new[] { 15m, 7.5m, 5m }, Utilidades.SumarCeldasDataGridView(dgv.SelectedCells, 2));
 
             dgv.ClearSelection();
@@ -202,6 +207,8 @@ namespace Util.Tests
             DataGridView copia = Utilidades.CopiarDataGridView(origen);
             Assert.Equal(new[] { "A", "B" }, copia.Columns.Cast<DataGridViewColumn>().Select(c => c.Name));
             Assert.Equal("2", copia[1, 0].Value);
+            origen.AllowUserToAddRows = true;
+            Assert.Equal(2, Utilidades.CopiarDataGridView(origen).RowCount);
 
             DataGridViewRow fila = Utilidades.CopiarDataGridViewRow(origen.Rows[0]);
             Assert.Null(fila.DataGridView);
@@ -226,6 +233,10 @@ namespace Util.Tests
             Utilidades.BuscarYColorearNoVigentes(dgv, "Vigente", Color.Red);
             Assert.Equal(Color.Empty, dgv.Rows[0].DefaultCellStyle.BackColor);
             Assert.Equal(Color.Red, dgv.Rows[1].DefaultCellStyle.BackColor);
+
+            dgv.AllowUserToAddRows = true;
+            Utilidades.BuscarYColorearNoVigentes(dgv, "Vigente", Color.Red);
+            Assert.Equal(Color.Empty, dgv.Rows[2].DefaultCellStyle.BackColor);
         }
 
         [Theory]
@@ -278,6 +289,8 @@ namespace Util.Tests
             Assert.Equal(1, Utilidades.getNumeroSemanaIso8601(borde));
             Assert.Equal(2025, Utilidades.getAnioIso8601(borde));
             Assert.Equal(new DateTime(2025, 1, 5), Utilidades.getUltimoDiaSemana(borde));
+            Assert.Equal(2020, Utilidades.getAnioIso8601(new DateTime(2020, 12, 29)));
+            Assert.Equal(new DateTime(2020, 12, 28), Utilidades.getPrimerDiaSemana(new DateTime(2021, 1, 1)));
         }
     }
 }
