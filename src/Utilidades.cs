@@ -108,7 +108,7 @@ namespace Util
         {
             int icont = 0;
             Boolean blnNegativo = false;
-            string strDecimalCounter = "";
+            string strDecimales = "";
             string strNegativo = "";
             if (cadena.StartsWith("-"))
             {
@@ -126,7 +126,7 @@ namespace Util
             {
                 string[] valores = cadena.ToString().Split(separador.ToCharArray());
                 if (valores.GetLength(0) > 0) cadena = valores[0];
-                if (valores.GetLength(0) > 1) strDecimalCounter = valores[1];
+                if (valores.GetLength(0) > 1) strDecimales = valores[1];
             }
 
             for (int i = cadena.Length; i > 0;i--)
@@ -139,7 +139,7 @@ namespace Util
                 icont++;
             }
             if (blnNegativo == true) cadena = "-" + cadena;
-            if (!strDecimalCounter.Equals("")) cadena = cadena + "," + strDecimalCounter;
+            if (!strDecimales.Equals("")) cadena = cadena + "," + strDecimales;
             if (!strNegativo.Equals("")) cadena = cadena + "-" + strNegativo;
             return cadena;            
         }
@@ -313,19 +313,19 @@ namespace Util
                 int celda = 0;
                 Boolean primera = true;
 
-                foreach (string rows in Rows)
+                foreach (string fila in Rows)
                 {
                     string columnaEmpty = "";
                     //Se le agregan elementos al contenido del clipboard para alinear las columnas segun el tamaño del datagridview y del clipboard
-                    if (!(rows.Split('\t').GetLength(0) == dgv.Columns.Count) & primera == true) //Esto se hace porque solo debe añadir los campos adicionales una vez.
-                        for (int i = dgv.Columns.Count - rows.Split('\t').GetLength(0); i > 0; i--)
+                    if (!(fila.Split('\t').GetLength(0) == dgv.Columns.Count) & primera == true) //Esto se hace porque solo debe añadir los campos adicionales una vez.
+                        for (int i = dgv.Columns.Count - fila.Split('\t').GetLength(0); i > 0; i--)
                             columnaEmpty += "\t";
 
                     primera = false;
-                    if (linea < dgv.RowCount && rows.Length > 0)
+                    if (linea < dgv.RowCount && fila.Length > 0)
                     {
                         dgv.Rows.Add();
-                        string[] SplitData = (rows + columnaEmpty).Split('\t');
+                        string[] SplitData = (fila + columnaEmpty).Split('\t');
                         for (int a = 0; a < SplitData.GetLength(0); a++)
                         {
                             if (celda + a < dgv.ColumnCount)
@@ -620,7 +620,7 @@ namespace Util
             decimal total = 0;
             decimal promedio = 0;
             decimal menorAmayor = 0;
-            bool cont = true;
+            bool primero = true;
             int cantidad = 0;
             var resultado = new List<decimal>();
             HashSet<DataGridViewColumn> columnasProcesadas = new HashSet<DataGridViewColumn>();
@@ -645,10 +645,10 @@ namespace Util
                 {
                     total += valor;
                     cantidad++;
-                    if (cont == true)
+                    if (primero == true)
                     {
                         menorAmayor = valor;
-                        cont = false;
+                        primero = false;
                     }
                     else
                     {
