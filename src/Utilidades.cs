@@ -117,14 +117,14 @@ namespace Util
             }
             if (cadena.Contains("-"))
             {
-                string[] valores = cadena.ToString().Split("-".ToCharArray());
+                string[] valores = cadena.Split("-".ToCharArray());
                 if (valores.GetLength(0) > 0) cadena = valores[0];
                 if (valores.GetLength(0) > 1) strNegativo = valores[1];
             }
             
             if (cadena.Contains(separador))
             {
-                string[] valores = cadena.ToString().Split(separador.ToCharArray());
+                string[] valores = cadena.Split(separador.ToCharArray());
                 if (valores.GetLength(0) > 0) cadena = valores[0];
                 if (valores.GetLength(0) > 1) strDecimales = valores[1];
             }
@@ -416,7 +416,7 @@ namespace Util
                     if (cols > 0)
                         if (forzarFill == true)
                         {
-                            sum_dif = (int)(((decimal)datagrid.Width - wpc - (decimal)datagrid.RowHeadersWidth) / cols);
+                            sum_dif = (int)((datagrid.Width - wpc - datagrid.RowHeadersWidth) / cols);
 
                             foreach (DataGridViewColumn c in datagrid.Columns)
                                 if ((c.Visible == true) && (c.Index > 0))
@@ -554,7 +554,7 @@ namespace Util
             for (int x = 0; x <= inputTable.Columns.Count - 1; x++)
             {
                 DataRow newRow = ds.NewRow();
-                newRow[0] = inputTable.Columns[x].ColumnName.ToString() + ":";
+                newRow[0] = inputTable.Columns[x].ColumnName + ":";
                 for (int i = 0; i <= inputTable.Rows.Count - 1; i++)
                 {
                     string lineData = inputTable.Rows[i][x].ToString();
