@@ -60,7 +60,7 @@ namespace Util
             System.Data.DataTable tbl = new System.Data.DataTable();
 
             if (miDataGrid.DataSource != null)
-                return tbl = (System.Data.DataTable)miDataGrid.DataSource;
+                return (System.Data.DataTable)miDataGrid.DataSource;
 
 
             foreach (DataGridViewColumn column in miDataGrid.Columns)
@@ -184,8 +184,7 @@ namespace Util
 
         public static decimal GetTamanoGranel(DataTable conversiones,string tamano, string unidadMedida)
         {
-            decimal totalCantidad=0;
-            totalCantidad = decimal.Parse(tamano);
+            decimal totalCantidad = decimal.Parse(tamano);
             if (!unidadMedida.ToUpper().Equals("KG") | !unidadMedida.ToUpper().Equals("LT"))
             {
                 foreach (DataRow dr in conversiones.Rows)
@@ -225,8 +224,7 @@ namespace Util
 
         public static decimal ConvertirUnidadMedida(DataTable conversiones, string cantidadOTamano, String desde, String hasta)
         {
-            decimal totalCantidad = 0;
-            totalCantidad = decimal.Parse(cantidadOTamano);
+            decimal totalCantidad = decimal.Parse(cantidadOTamano);
 
             if (!desde.ToUpper().Equals(hasta.ToUpper()))
             {
@@ -685,11 +683,10 @@ namespace Util
                     destino.Columns.Add(dc.Clone() as DataGridViewColumn);
                 }
             }
-            DataGridViewRow row = new DataGridViewRow();
             for (int i = 0; i < origen.Rows.Count; i++)
             {
                 if (origen.Rows[i].IsNewRow) continue;
-                row = (DataGridViewRow)destino.Rows[i].Clone();
+                DataGridViewRow row = (DataGridViewRow)destino.Rows[i].Clone();
                 int counter = 0;
                 foreach (DataGridViewCell cell in origen.Rows[i].Cells)
                 {
@@ -756,8 +753,7 @@ namespace Util
             barcode.Options.Height = alto;
             barcode.Options.PureBarcode = true;
 
-            Bitmap rtn = barcode.Write(valorAcodificar);
-            return rtn;
+            return barcode.Write(valorAcodificar);
         }
 
         public static async Task<decimal> DolarObservado()
@@ -811,16 +807,12 @@ namespace Util
 
         public static SizeF Texto_getArea(string texto, Font fuente, Graphics e)
         {
-            SizeF size = new SizeF();
-            size = e.MeasureString(texto, fuente);
-            return size;
+            return e.MeasureString(texto, fuente);
         }
 
         public static float Texto_getAncho(string texto, Font fuente, Graphics e)
         {
-            SizeF size = new SizeF();
-            size = e.MeasureString(texto, fuente);
-            return size.Width;
+            return e.MeasureString(texto, fuente).Width;
         }
 
         public static int AnchoDespliegueCombobox(ComboBox combo)
@@ -945,8 +937,7 @@ namespace Util
         // Obtener diferencia entre dos fechas
         public static TimeSpan diferenciaFechas(DateTime fechaDesde, DateTime fechaHasta)
         {
-            TimeSpan dif = fechaHasta - fechaDesde;
-            return dif;
+            return fechaHasta - fechaDesde;
         }
 
         // Obtener número de semana ISO 8601
